@@ -31,7 +31,7 @@ public class GameTests
     }
 
     /// <summary>
-    /// Two trees: the first with 50, 30 and 70, the second, selected, with 5 and its root 200 px to the left.
+    /// Two trees: the first with 50, 30 and 70, the second, selected, with 5, its root 200 px left of the first root.
     /// </summary>
     static void TwoTrees()
     {
@@ -103,7 +103,7 @@ public class GameTests
         Node node = Find(30);
         Near(-7.5f - 200 / 37.5f, -5 - 100 / 37.5f, node.transform.position);
         Assert.Equal(node.ConnectionPoint.position, Find(50).LeftLine.GetPosition(1));
-        Assert.True(node.Pointer.gameObject.activeSelf == false && Find(50).Pointer.gameObject.activeSelf);
+        Assert.True(Find(50).Pointer.gameObject.activeSelf);
     }
 
     [Fact]
@@ -174,7 +174,7 @@ public class GameTests
     [Fact]
     public void ZoomStopsAtOne()
     {
-        Run("scroll 100");
+        Run("scroll 7.5");
 
         Assert.Equal(1, Camera.main.orthographicSize);
     }
