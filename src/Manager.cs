@@ -58,6 +58,7 @@ public class Manager : MonoBehaviour
         // deleted tree.
         trees.Remove(selectedTree);
         selectedTree.ClearTree();
+        Destroy(selectedTree.gameObject);
         if (trees.Count > 0)
         {
             SelectTree(trees[0]);

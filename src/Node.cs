@@ -28,7 +28,7 @@ public class Node : MonoBehaviour
     Vector2 leftChildPositionHorizontal;
     Vector2 rightChildPositionHorizontal;
 
-    void Start()
+    void Awake()
     {
         left = null;
         right = null;

@@ -61,6 +61,14 @@ public class GameTests
         Near(7.5f, -5, Find(70).transform.position);
         Assert.Contains("input \"\"", screen);
         Assert.Contains("tree 1: 50 at (0, 0) px (400, 300) pointer, lines (-0.5, -0.5)-(-7.5, -4.5) (0.5, -0.5)-(7.5, -4.5)", screen);
+
+        // Added again while 60 65 67 still go in: 68 hangs under 67, made in the same frame.
+        Program.Manager.InputField.text = "60 65 67";
+        Program.Manager.AddNewNode();
+        PlayerLoop.Frame();
+        Program.Manager.InputField.text = "80 68";
+        Run("add");
+        Assert.Same(Find(68), Find(67).right);
     }
 
     [Fact]
