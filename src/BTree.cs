@@ -24,11 +24,11 @@ public class BTree : MonoBehaviour
     /// </summary>
     public void AddNode(string input)
     {
-        string[] temp = input.Split(' ');
+        string[] tokens = input.Split(' ');
         List<int> values = new List<int>();
-        for (int i = 0; i < temp.Length; i++)
+        for (int i = 0; i < tokens.Length; i++)
         {
-            if (int.TryParse(temp[i], out int value)) { values.Add(value); }
+            if (int.TryParse(tokens[i], out int value)) { values.Add(value); }
         }
         StartCoroutine(AddNodes(values));
     }
