@@ -51,7 +51,7 @@ public class BTree : MonoBehaviour
     {
         if (current == null) { return; }
         Organize(current.left);
-        Vector2 position = new Vector3(root.transform.position.x, current.transform.position.y, 1);
+        Vector2 position = new Vector2(root.transform.position.x, current.transform.position.y);
         current.transform.position = position;
         Organize(current.right);
     }
